@@ -18,7 +18,7 @@ public sealed class LoginApiModule : BaseApiModule
     /// <summary>
     /// Registers the module under API version 1 only.
     /// </summary>
-    public LoginApiModule() : base(new[] { 1 })
+    public LoginApiModule() : base(string.Empty, new[] { 1 })
     {
     }
 

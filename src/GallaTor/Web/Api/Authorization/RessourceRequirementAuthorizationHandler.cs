@@ -15,9 +15,8 @@ public sealed class RessourceRequirementAuthorizationHandler : AuthorizationHand
     {
         ClaimsPrincipal user = context.User;
 
-        // A user carrying the admin claim type succeeds whatever its value; no other claim leads
-        // to success here.
-        if (user.HasClaim(c => c.Type == LordarenClaimTypes.IsAdmin.CId))
+        // Only an administrator (admin claim "1") succeeds; no other claim leads to success here.
+        if (user.HasClaim(LordarenClaimTypes.IsAdmin.CId, "1"))
         {
             context.Succeed(requirement);
         }

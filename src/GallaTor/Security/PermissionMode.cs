@@ -1,0 +1,8 @@
+namespace GallaTor.Security;
+
+/// <summary>
+/// Droit nécessaire sur une ressource (voir RessourceRequirement).
+/// </summary>
+public enum PermissionMode
+{
+}

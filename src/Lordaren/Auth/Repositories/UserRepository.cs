@@ -1,0 +1,77 @@
+using GallaTor.Domain.Authorization.Entities;
+using Microsoft.AspNetCore.Identity;
+
+namespace Lordaren.Auth.Repositories;
+
+public interface IUserRepository
+{
+    Task<IUser?> GetByLoginAsync(string login, CancellationToken cancellationToken);
+
+    Task<IUser?> GetByIdAsync(UserId id, CancellationToken cancellationToken);
+
+    Task<bool> VerifyPasswordAsync(UserId id, string password, CancellationToken cancellationToken);
+
+    Task UpdateLastAuthRequestAsync(UserId id, CancellationToken cancellationToken);
+}
+
+public sealed record User(UserId Id, string Login, string Nom, string Prenom, string Courriel, bool IsAdministrator,
+    bool Active, DateTime? LastAuthRequest, IReadOnlyCollection<RoleId> Roles) : IUser;
+
+/// <summary>
+/// Utilisateurs enregistrés dans la base SQLite ; les mots de passe y sont hachés par <see cref="PasswordHasher{TUser}"/>.
+/// </summary>
+public sealed class SqliteUserRepository(LordarenDatabase database) : IUserRepository
+{
+    private static readonly PasswordHasher<IUser> PasswordHasher = new();
+
+    public Task<IUser?> GetByLoginAsync(string login, CancellationToken cancellationToken)
+        => GetAsync("Login", login, cancellationToken);
+
+    public Task<IUser?> GetByIdAsync(UserId id, CancellationToken cancellationToken)
+        => GetAsync("UsrId", id.UsrId, cancellationToken);
+
+    public async Task<bool> VerifyPasswordAsync(UserId id, string password, CancellationToken cancellationToken)
+    {
+        if (await GetByIdAsync(id, cancellationToken) is not IUser user)
+        {
+            return false;
+        }
+
+        await using var connection = await database.OpenAsync(cancellationToken);
+        await using var command = connection.CreateCommand();
+        command.CommandText = "SELECT PasswordHash FROM Users WHERE UsrId = $id";
+        command.Parameters.AddWithValue("$id", id.UsrId);
+        return await command.ExecuteScalarAsync(cancellationToken) is string hash
+            && PasswordHasher.VerifyHashedPassword(user, hash, password) != PasswordVerificationResult.Failed;
+    }
+
+    public async Task UpdateLastAuthRequestAsync(UserId id, CancellationToken cancellationToken)
+    {
+        await using var connection = await database.OpenAsync(cancellationToken);
+        await using var command = connection.CreateCommand();
+        command.CommandText = "UPDATE Users SET LastAuthRequest = $now WHERE UsrId = $id";
+        command.Parameters.AddWithValue("$now", DateTime.UtcNow);
+        command.Parameters.AddWithValue("$id", id.UsrId);
+        await command.ExecuteNonQueryAsync(cancellationToken);
+    }
+
+    private async Task<IUser?> GetAsync(string column, object value, CancellationToken cancellationToken)
+    {
+        await using var connection = await database.OpenAsync(cancellationToken);
+        await using var command = connection.CreateCommand();
+        command.CommandText = "SELECT UsrId, Login, Nom, Prenom, Courriel, IsAdministrator, Active, LastAuthRequest, "
+                            + "(SELECT group_concat(RolId) FROM UserRoles r WHERE r.UsrId = u.UsrId) "
+                            + $"FROM Users u WHERE {column} = $value";
+        command.Parameters.AddWithValue("$value", value);
+        await using var reader = await command.ExecuteReaderAsync(cancellationToken);
+        if (!await reader.ReadAsync(cancellationToken))
+        {
+            return null;
+        }
+
+        var roles = reader.IsDBNull(8) ? [] : reader.GetString(8).Split(',').Select(r => new RoleId(int.Parse(r))).ToArray();
+        return new User(new UserId(reader.GetInt32(0)), reader.GetString(1), reader.GetString(2), reader.GetString(3),
+            reader.GetString(4), reader.GetBoolean(5), reader.GetBoolean(6),
+            reader.IsDBNull(7) ? null : DateTime.SpecifyKind(reader.GetDateTime(7), DateTimeKind.Utc), roles);
+    }
+}
