@@ -24,26 +24,15 @@ public sealed class SqliteUserRepository(LordarenDatabase database) : IUserRepos
 {
     private static readonly PasswordHasher<IUser> PasswordHasher = new();
 
-    public Task<IUser?> GetByLoginAsync(string login, CancellationToken cancellationToken)
-        => GetAsync("Login", login, cancellationToken);
+    public async Task<IUser?> GetByLoginAsync(string login, CancellationToken cancellationToken)
+        => (await GetAsync("Login", login, cancellationToken))?.User;
 
-    public Task<IUser?> GetByIdAsync(UserId id, CancellationToken cancellationToken)
-        => GetAsync("UsrId", id.UsrId, cancellationToken);
+    public async Task<IUser?> GetByIdAsync(UserId id, CancellationToken cancellationToken)
+        => (await GetAsync("UsrId", id.UsrId, cancellationToken))?.User;
 
     public async Task<bool> VerifyPasswordAsync(UserId id, string password, CancellationToken cancellationToken)
-    {
-        if (await GetByIdAsync(id, cancellationToken) is not IUser user)
-        {
-            return false;
-        }
-
-        await using var connection = await database.OpenAsync(cancellationToken);
-        await using var command = connection.CreateCommand();
-        command.CommandText = "SELECT PasswordHash FROM Users WHERE UsrId = $id";
-        command.Parameters.AddWithValue("$id", id.UsrId);
-        return await command.ExecuteScalarAsync(cancellationToken) is string hash
-            && PasswordHasher.VerifyHashedPassword(user, hash, password) != PasswordVerificationResult.Failed;
-    }
+        => await GetAsync("UsrId", id.UsrId, cancellationToken) is (var user, var hash)
+           && PasswordHasher.VerifyHashedPassword(user, hash, password) != PasswordVerificationResult.Failed;
 
     public async Task UpdateLastAuthRequestAsync(UserId id, CancellationToken cancellationToken)
     {
@@ -55,11 +44,14 @@ public sealed class SqliteUserRepository(LordarenDatabase database) : IUserRepos
         await command.ExecuteNonQueryAsync(cancellationToken);
     }
 
-    private async Task<IUser?> GetAsync(string column, object value, CancellationToken cancellationToken)
+    /// <summary>
+    /// Lit un utilisateur, ses rôles et le haché de son mot de passe en une requête.
+    /// </summary>
+    private async Task<(User User, string PasswordHash)?> GetAsync(string column, object value, CancellationToken cancellationToken)
     {
         await using var connection = await database.OpenAsync(cancellationToken);
         await using var command = connection.CreateCommand();
-        command.CommandText = "SELECT UsrId, Login, Nom, Prenom, Courriel, IsAdministrator, Active, LastAuthRequest, "
+        command.CommandText = "SELECT UsrId, Login, Nom, Prenom, Courriel, IsAdministrator, Active, LastAuthRequest, PasswordHash, "
                             + "(SELECT group_concat(RolId) FROM UserRoles r WHERE r.UsrId = u.UsrId) "
                             + $"FROM Users u WHERE {column} = $value";
         command.Parameters.AddWithValue("$value", value);
@@ -69,9 +61,9 @@ public sealed class SqliteUserRepository(LordarenDatabase database) : IUserRepos
             return null;
         }
 
-        var roles = reader.IsDBNull(8) ? [] : reader.GetString(8).Split(',').Select(r => new RoleId(int.Parse(r))).ToArray();
-        return new User(new UserId(reader.GetInt32(0)), reader.GetString(1), reader.GetString(2), reader.GetString(3),
+        var roles = reader.IsDBNull(9) ? [] : reader.GetString(9).Split(',').Select(r => new RoleId(int.Parse(r))).ToArray();
+        return (new User(new UserId(reader.GetInt32(0)), reader.GetString(1), reader.GetString(2), reader.GetString(3),
             reader.GetString(4), reader.GetBoolean(5), reader.GetBoolean(6),
-            reader.IsDBNull(7) ? null : DateTime.SpecifyKind(reader.GetDateTime(7), DateTimeKind.Utc), roles);
+            reader.IsDBNull(7) ? null : DateTime.SpecifyKind(reader.GetDateTime(7), DateTimeKind.Utc), roles), reader.GetString(8));
     }
 }
