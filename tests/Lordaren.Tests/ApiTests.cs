@@ -51,7 +51,8 @@ public sealed class ApiTests(LordarenFactory factory) : IClassFixture<LordarenFa
 
     [Theory]
     [InlineData("INCONNUE", "demo", "Demo!2026", HttpStatusCode.NotFound, "Application.NotFound")]
-    [InlineData("DEMO", "inconnu", "Demo!2026", HttpStatusCode.NotFound, "User.NotFound")]
+    [InlineData("DEMO", "inconnu", "Demo!2026", HttpStatusCode.Unauthorized, "User.AuthenticationFailed")]
+    [InlineData("DEMO", "inactif", "mauvais", HttpStatusCode.Unauthorized, "User.AuthenticationFailed")]
     [InlineData("DEMO", "inactif", "Demo!2026", HttpStatusCode.Forbidden, "User.NotActive")]
     [InlineData("DEMO", "demo", "mauvais", HttpStatusCode.Unauthorized, "User.AuthenticationFailed")]
     [InlineData("DEMO", "", "Demo!2026", HttpStatusCode.BadRequest, "Login")]
@@ -59,7 +60,7 @@ public sealed class ApiTests(LordarenFactory factory) : IClassFixture<LordarenFa
     {
         var client = factory.CreateClient();
         factory.ExecuteScalar("INSERT OR IGNORE INTO Users (UsrId, Login, Nom, Prenom, Courriel, PasswordHash, Active) "
-                            + "VALUES (2, 'inactif', 'Inactif', 'Utilisateur', 'inactif@lordaren.local', 'x', 0)");
+                            + "SELECT 2, 'inactif', 'Inactif', 'Utilisateur', 'inactif@lordaren.local', PasswordHash, 0 FROM Users WHERE UsrId = 1");
 
         var problem = await ReadProblemAsync(await LordarenFactory.LoginAsync(client, application, login, password), status);
 

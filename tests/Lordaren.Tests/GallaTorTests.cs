@@ -45,7 +45,7 @@ public sealed class GallaTorTests(LordarenFactory factory) : IClassFixture<Lorda
         Assert.Equal((200, "42"), (patch.Response.StatusCode, patch.Body));
 
         var post = await ExecuteAsync(done.ToPostResult(context));
-        Assert.True(JsonDocument.Parse(post.Body).RootElement.GetProperty("isSuccess").GetBoolean());
+        Assert.Equal((200, ""), (post.Response.StatusCode, post.Body));
 
         var created = await ExecuteAsync(AppResult.Success(7).ToCreatedAtRoute(context, "Admin_GetDBCnxInfo", () => new { version = "1", id = "Lordaren" }));
         Assert.Equal(201, created.Response.StatusCode);

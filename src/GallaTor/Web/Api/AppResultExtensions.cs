@@ -118,9 +118,8 @@ public static class AppResultExtensions
     /// <returns></returns>
     public static IResult ToPostResult(this AppResult res, HttpContext httpContext)
     {
-        // Unlike the PUT and PATCH overloads, the AppResult itself is serialized as the body, not
-        // an empty 200.
-        if (res.IsSuccess) { return Results.Ok(res); }
+        // A successful POST without a value returns an empty 200, the same as PUT and PATCH.
+        if (res.IsSuccess) { return Results.Ok(); }
         else { return AppResultHelper.Problem(httpContext, res); }
     }
 

@@ -65,7 +65,7 @@ public static class ResultExtensions
         {
             return Problem(httpContext, res.Error);
         }
-        return Results.Ok(res);
+        return Results.Ok();
     }
 
     public static IResult ToPostResult<T>(this Result<T> res, HttpContext httpContext)

@@ -39,17 +39,12 @@ public sealed class JwtLoginCommandHandler : IAppCommandHandler<JwtLoginCommand,
             return AppResult.Failure<JwtSecurityToken>(AuthErrors.Application.NotFound(data.ApplicationCode));
         }
 
-        // An unknown login fails here, before the active flag or the password is checked.
+        // An unknown login fails with the same error as a wrong password, so the answer does not
+        // tell which accounts exist.
         var user = await _usersRepository.GetByLoginAsync(data.Login, cancellationToken);
         if (user is null)
         {
-            return AppResult.Failure<JwtSecurityToken>(AuthErrors.User.NotFound(data.Login));
-        }
-
-        // An inactive user is refused before the password is checked.
-        if (!user.Active)
-        {
-            return AppResult.Failure<JwtSecurityToken>(AuthErrors.User.NotActive(user.Id));
+            return AppResult.Failure<JwtSecurityToken>(AuthErrors.User.AuthenticationFailed(data.Login));
         }
 
         // The password check is delegated to the repository, which receives only the user id and
@@ -57,6 +52,12 @@ public sealed class JwtLoginCommandHandler : IAppCommandHandler<JwtLoginCommand,
         if (!await _usersRepository.VerifyPasswordAsync(user.Id, data.Password, cancellationToken))
         {
             return AppResult.Failure<JwtSecurityToken>(AuthErrors.User.AuthenticationFailed(data.Login));
+        }
+
+        // An inactive user is refused only after the password is checked.
+        if (!user.Active)
+        {
+            return AppResult.Failure<JwtSecurityToken>(AuthErrors.User.NotActive(user.Id));
         }
 
         // The token is built for this application and user pair, so its content depends on both.

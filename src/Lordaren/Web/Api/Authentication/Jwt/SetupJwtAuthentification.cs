@@ -10,10 +10,7 @@ public static class SetupJwtAuthentification
     {
         // Jwt Services
         //-------------
-        var jwtSettings = services.BuildServiceProvider().GetRequiredService<IOptions<JwtSettings>>().Value;
-        var factory = new LordarenJwtBuilderFactory(jwtSettings);
-
-        services.AddSingleton<IJwtBuilderFactory>(factory);
+        services.AddSingleton<IJwtBuilderFactory>(sp => new LordarenJwtBuilderFactory(sp.GetRequiredService<IOptions<JwtSettings>>().Value));
 
         return services;
     }
