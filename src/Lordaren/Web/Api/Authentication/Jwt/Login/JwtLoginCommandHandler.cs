@@ -40,18 +40,18 @@ public class JwtLoginCommandHandler : IAppCommandHandler<JwtLoginCommand, Result
         var userAttempt = await _usersRepository.GetByLoginAsync(loginRequest.Login, cancellationToken);
         if (userAttempt is null)
         {
-            return Result.Failure<JwtSecurityToken>(AuthErrors.User.NotFound(loginRequest.Login));
-        }
-
-        if (!userAttempt.Active)
-        {
-            return Result.Failure<JwtSecurityToken>(AuthErrors.User.NotActive(userAttempt.Id));
+            return Result.Failure<JwtSecurityToken>(AuthErrors.User.AuthenticationFailed(loginRequest.Login));
         }
 
         var isAuthorized = await _usersRepository.VerifyPasswordAsync(userAttempt.Id, loginRequest.Password, cancellationToken);
         if (isAuthorized is false)
         {
             return Result.Failure<JwtSecurityToken>(AuthErrors.User.AuthenticationFailed(loginRequest.Login));
+        }
+
+        if (!userAttempt.Active)
+        {
+            return Result.Failure<JwtSecurityToken>(AuthErrors.User.NotActive(userAttempt.Id));
         }
 
         // build jwt token
