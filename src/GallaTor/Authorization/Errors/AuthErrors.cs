@@ -17,9 +17,6 @@ public static class AuthErrors
 
     public static class User
     {
-        public static Error NotFound(string login)
-            => new("User.NotFound", $"L'utilisateur '{login}' n'existe pas.", HttpStatusCode.NotFound);
-
         public static Error NotActive(UserId userId)
             => new("User.NotActive", $"L'utilisateur d'identifiant {userId.UsrId} n'est pas actif.", HttpStatusCode.Forbidden);
 
