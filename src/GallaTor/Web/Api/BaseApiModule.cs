@@ -18,9 +18,9 @@ public abstract class BaseApiModule : CarterModule, IApiModule
 
     protected abstract void AddEndpoints(RouteGroupBuilder moduleGroup);
 
-    protected BaseApiModule([StringSyntax("Route")] string baseModuelRoute, params int[] versions)
+    protected BaseApiModule([StringSyntax("Route")] string baseModuleRoute, params int[] versions)
     {
-        _baseModuleRoute = baseModuelRoute;
+        _baseModuleRoute = baseModuleRoute;
         _versions = versions;
     }
 
@@ -91,18 +91,18 @@ public abstract class BaseApiModule : CarterModule, IApiModule
     private RouteGroupBuilder BuildGroupRoute(IEndpointRouteBuilder app, ApiModuleOptions options)
     {
         // Base group
-        RouteGroupBuilder _baseModuleGrpBuilder;
+        RouteGroupBuilder baseModuleGrpBuilder;
         if (string.IsNullOrEmpty(options.BasePath))
         {
-            _baseModuleGrpBuilder = app.MapGroup(_baseModuleRoute);
+            baseModuleGrpBuilder = app.MapGroup(_baseModuleRoute);
         }
         else
         {
-            _baseModuleGrpBuilder = app.MapGroup(options.BasePath)
+            baseModuleGrpBuilder = app.MapGroup(options.BasePath)
                                        .MapGroup(_baseModuleRoute);
         }
 
-        return BuildGroupRouteOptions(_baseModuleGrpBuilder, options);
+        return BuildGroupRouteOptions(baseModuleGrpBuilder, options);
     }
 
     private RouteGroupBuilder BuildVersionedGroupRoute(IEndpointRouteBuilder app, ApiModuleOptions options)
@@ -116,22 +116,22 @@ public abstract class BaseApiModule : CarterModule, IApiModule
         var apiVersionSetBuilder = apiVersionBuilder.ReportApiVersions()
                                                     .Build();
 
-        RouteGroupBuilder _baseModuleGrpBuilder;
+        RouteGroupBuilder baseModuleGrpBuilder;
 
         if (string.IsNullOrEmpty(options.BasePath))
         {
-            _baseModuleGrpBuilder = app.MapGroup("v{version:apiVersion}")
+            baseModuleGrpBuilder = app.MapGroup("v{version:apiVersion}")
                                        .MapGroup(_baseModuleRoute)
                                        .WithApiVersionSet(apiVersionSetBuilder);
         }
         else
         {
-            _baseModuleGrpBuilder = app.MapGroup(options.BasePath)
+            baseModuleGrpBuilder = app.MapGroup(options.BasePath)
                                        .MapGroup("v{version:apiVersion}")
                                        .MapGroup(_baseModuleRoute)
                                        .WithApiVersionSet(apiVersionSetBuilder);
         }
 
-        return BuildGroupRouteOptions(_baseModuleGrpBuilder, options);
+        return BuildGroupRouteOptions(baseModuleGrpBuilder, options);
     }
 }

@@ -55,8 +55,8 @@ public class JwtLoginCommandHandler : IAppCommandHandler<JwtLoginCommand, Result
         }
 
         // build jwt token
-        var jwtBuildr=_jwtBuilderFactory.Create(application, userAttempt);
-        var jwtToken = jwtBuildr.BuildJwtToken();
+        var jwtBuilder=_jwtBuilderFactory.Create(application, userAttempt);
+        var jwtToken = jwtBuilder.BuildJwtToken();
 
         // Enregistre la date et heure de connexion de l'utilisateur
         await _usersRepository.UpdateLastAuthRequestAsync(userAttempt.Id, cancellationToken);
