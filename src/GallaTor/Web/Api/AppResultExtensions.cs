@@ -154,11 +154,9 @@ public static class AppResultExtensions
         {
             // The delegate runs once per call; an exception thrown here is not turned into problem
             // details.
-            var vv = routeValues();
-
             // Returns 201 with a Location header built from the named route and the given values,
             // and the value as the body.
-            return Results.CreatedAtRoute(routeName, vv, res.Value);
+            return Results.CreatedAtRoute(routeName, routeValues(), res.Value);
         }
         else
         {

@@ -21,9 +21,6 @@ public sealed class RessourceRequirementAuthorizationHandler : AuthorizationHand
             context.Succeed(requirement);
         }
 
-        // The role values are collected but not used in any decision.
-        List<string>? roles = user.Claims.Where(x => x.Type == LordarenClaimTypes.Roles.CId).Select(x => x.Value).ToList();
-
         return Task.CompletedTask;
     }
 }

@@ -32,9 +32,6 @@ public static class SetupApiModules
         Action<ApiModuleOptions> options,
         params string[] assemblyNameFilters)
     {
-        // The built provider is thrown away; nothing below uses it.
-        _ = services.BuildServiceProvider();
-
         if (assemblyNameFilters.Length is 0)
         {
             // With no filter given, the pattern "*.*" is used so every assembly in the same

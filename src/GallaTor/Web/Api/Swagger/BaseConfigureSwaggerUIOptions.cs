@@ -53,7 +53,7 @@ public abstract class BaseConfigureSwaggerUIOptions : IConfigureOptions<SwaggerU
             // This path must match the route the generator serves documents from, with the group
             // name used by the generator configuration.
             var url = $"/swagger/{description.GroupName}/swagger.json";
-            options.SwaggerEndpoint(url, $"{description.GroupName.ToUpperInvariant()}");
+            options.SwaggerEndpoint(url, description.GroupName.ToUpperInvariant());
         }
     }
 }

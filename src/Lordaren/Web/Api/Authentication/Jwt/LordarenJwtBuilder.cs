@@ -18,11 +18,9 @@ public sealed class LordarenJwtBuilder : BaseJwtTokenBuilder
 
     protected override Claim[] PopulateAdditionalClaims()
     {
-        var app = _app.Id;
-
         var claimList = new List<Claim>
         {
-            new (LordarenClaimTypes.IdApplication.CId, app.AppId.ToString()),
+            new (LordarenClaimTypes.IdApplication.CId, _app.Id.AppId.ToString()),
             new (LordarenClaimTypes.Login.CId, _user.Login),
             new (LordarenClaimTypes.IdUser.CId, _user.Id.UsrId.ToString()),
             new (LordarenClaimTypes.NomPrenom.CId, $"{_user.Nom} {_user.Prenom}".Trim()),
