@@ -33,7 +33,7 @@ public static class ValidationFailureExtensions
 
         return new ProblemDetails
         {
-            Status = 400,
+            Status = StatusCodes.Status400BadRequest,
             Title = "Erreurs de validation",
             Type = "https://datatracker.ietf.org/doc/html/rfc7231#section-6.5.1",
             Instance = $"{httpContext.Request.Method} {httpContext.Request.Path}",

@@ -28,7 +28,7 @@ public class FailedRequestAsProblemMiddleware : IMiddleware
 
         // Success codes are left alone, and a response already started cannot be rewritten, so
         // only unwritten failures (status 400 and above) get a problem body.
-        if (response.StatusCode < 400 || response.HasStarted)
+        if (response.StatusCode < StatusCodes.Status400BadRequest || response.HasStarted)
         {
             return;
         }

@@ -27,7 +27,7 @@ public class GlobalExceptionHandlingMiddleware : IExceptionHandler
         // never sent to the caller.
         ProblemDetails problem = new()
         {
-            Status = 500,
+            Status = StatusCodes.Status500InternalServerError,
             Title = "Erreur interne serveur",
             Type = "https://datatracker.ietf.org/doc/html/rfc7231#section-6.6.1",
             Instance = $"{httpContext.Request.Method} {httpContext.Request.Path}",
